@@ -1,0 +1,65 @@
+using UnityEngine;
+using Google2u;
+using System;
+using System.Collections.Generic;
+
+ /// <summary>
+ /// Holds per-language software lists; readers fall back to swBasicData[0], so the list must never
+ /// be empty.
+ /// </summary>
+ public class LauncherDataBase : DataBase<LauncherDataBase>
+{
+    const string xmlAllSoftware = "AllSoftware";
+    const string xmlSW = "SW";
+    const string xmlName = "Name";
+    const string xmlDesc = "Desc";
+    const string xmlLink = "Link";
+    const string xmlValue = "Value";
+    const string xmlRun = "Run";
+    const string xmlReg = "Reg";
+
+    public List<SwBasicData> swBasicData = new List<SwBasicData>();
+
+    protected override void OnAwake()
+    {
+        base.OnAwake();
+    }
+}
+
+/// <summary>
+/// One language code with its list of programs.
+/// </summary>
+[Serializable]
+public class SwBasicData
+{
+    public string language;
+    public List<SwDetailData> swDetailData = new List<SwDetailData>();
+}
+
+[Serializable]
+public class SwDetailData
+{
+    public string swName;
+    public string swDesc;
+    public string swLink;
+    public List<PlatformSupportedData> supportPlatform = new List<PlatformSupportedData>();
+    public List<ProductSupportedData> supportProduct = new List<ProductSupportedData>();
+}
+
+/// <summary>
+/// run is the executable name and reg a key under HKEY_LOCAL_MACHINE used to detect an install.
+/// </summary>
+[Serializable]
+public class PlatformSupportedData
+{
+    public string name;
+    public string run;
+    public string reg;
+}
+
+[Serializable]
+public class ProductSupportedData
+{
+    public string name;
+    public string link;
+}

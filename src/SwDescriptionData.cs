@@ -1,0 +1,224 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class SwDescriptionData
+{
+    #region Required keywords in xml.
+
+    const string TableKeyBaudRateBus = "Baud Rate (Bus)";
+    const string TableKeyBaudRateUART = "Baud Rate (UART)";
+    const string TableKeyDynamixelChannel = "Dynamixel Channel";
+
+    #endregion
+
+    public string name;
+    public string bootloaderName;
+
+    public int modelNumber;
+
+    public float angleRange;
+    public int idAddress;
+    public int baudrateAddress;
+    public int dynamixelChannelAddress;
+    public int ramLockAddress;
+    public int movingStatusAddress;
+
+    public DeviceType type;
+
+    public SwDescriptionData()
+    {
+    }
+
+    public bool IsController
+    {
+        get { return type == DeviceType.Controller1 || type == DeviceType.Controller2; }
+    }
+
+    public bool IsDynamixel
+    {
+        get { return type == DeviceType.Dynamixel1 || type == DeviceType.Dynamixel2; }
+    }
+
+    public bool IsUnknown
+    {
+        get { return type == DeviceType.Unknown; }
+    }
+
+    public bool CanNotDirectTest
+    {
+        // These model numbers are listed literally and must be kept in step with CanNotUpdate.
+        get { return modelNumber == 380 || modelNumber == 370 || modelNumber == 410; }
+    }
+
+    public bool CanNotUpdate
+    {
+        get
+        {
+            return modelNumber == 380;
+        }
+    }
+
+    public override string ToString()
+    {
+        return string.Format("{0}({1})", name, modelNumber);
+    }
+
+    [Serializable]
+    public abstract class SwItem
+    {
+        public abstract string Name { get; }
+        public abstract int Address { get; }
+        public abstract int Length { get; }
+        public abstract MemoryType Memory { get; }
+        public abstract RwType RW { get; }
+        public abstract string MinStr { get; }
+        public abstract string MaxStr { get; }
+        public abstract long InitValue { get; }
+        public abstract BroadCastType Broadcastable { get; }
+        public abstract UiType UiType { get; }
+        public abstract string LabelStr { get; }
+        public abstract string DirectionStr { get; }
+        public abstract string SignStr { get; }
+        public abstract string SignConditionStr { get; }
+
+        /// <summary>
+        /// Turns a raw unsigned value into a signed one, with SignStr as the largest positive
+        /// value. With SignStr "2048", 3000 becomes 3000 - 4096 = -1096, while 2048 stays as it is.
+        /// </summary>
+        public long Signning(long value)
+        {
+            // With no sign rule the value passes through unchanged.
+            if (string.IsNullOrEmpty(SignStr))
+                return value;
+            try
+            {
+                var halfValue = long.Parse(SignStr);
+                var fullValue = halfValue * 2;
+                if (value > halfValue)
+                    value = value - fullValue;
+                return value;
+            }
+            catch (FormatException)
+            {
+                // A SignStr that does not parse is rethrown as a general Exception carrying the
+                // bad text.
+                throw new Exception(SignStr);
+            }
+        }
+    }
+
+    [Serializable]
+    public class SwItemCommon : SwItem
+    {
+        [SerializeField] private int address;
+        [SerializeField] private string name;
+        [SerializeField] private int length;
+        [SerializeField] private MemoryType memory;
+        [SerializeField] private RwType rw;
+        [SerializeField] private string minStr;
+        [SerializeField] private string maxStr;
+        [SerializeField] private int init;
+        /// <summary>
+        /// Never set by the constructor nor read by any shown member; it keeps its default of 1.
+        /// </summary>
+        [SerializeField] private int value = 1;
+        [SerializeField] private BroadCastType broadcastable;
+        [SerializeField] private UiType uiType;
+        [SerializeField] private string labelStr;
+        [SerializeField] private string directionStr;
+        [SerializeField] private string signStr;
+        [SerializeField] private string signConditionStr;
+
+        public SwItemCommon(int address, string name, RwType rw, MemoryType memory, string minValue,
+            string maxValue, int initValue, int length, BroadCastType broadcastable, UiType uiType, string label,
+            string direction, string sign, string signCondition)
+        {
+            this.address = address;
+            this.name = name;
+            this.rw = rw;
+            this.memory = memory;
+            minStr = minValue;
+            maxStr = maxValue;
+            init = initValue;
+            this.length = length;
+            this.broadcastable = broadcastable;
+            this.uiType = uiType;
+            labelStr = label;
+            directionStr = direction;
+            signStr = sign;
+            signConditionStr = signCondition;
+        }
+
+        public override string Name
+        {
+            // The stored name is a localization key; the getter returns the translated text.
+            get { return SingletonBase<Localization>.Instance.Get(name); }
+        }
+
+        public override int Address
+        {
+            get { return address; }
+        }
+
+        public override int Length
+        {
+            get { return length; }
+        }
+
+        public override MemoryType Memory
+        {
+            get { return memory; }
+        }
+
+        public override RwType RW
+        {
+            get { return rw; }
+        }
+
+        public override string MinStr
+        {
+            get { return minStr; }
+        }
+
+        public override string MaxStr
+        {
+            get { return maxStr; }
+        }
+
+        public override long InitValue
+        {
+            get { return init; }
+        }
+
+        public override BroadCastType Broadcastable
+        {
+            get { return broadcastable; }
+        }
+
+        public override UiType UiType
+        {
+            get { return uiType; }
+        }
+
+        public override string LabelStr
+        {
+            get { return labelStr; }
+        }
+
+        public override string DirectionStr
+        {
+            get { return directionStr; }
+        }
+
+        public override string SignStr
+        {
+            get { return signStr; }
+        }
+
+        public override string SignConditionStr
+        {
+            get { return signConditionStr; }
+        }
+    }
+}
