@@ -2,6 +2,7 @@ using UnityEngine;
 using Google2u;
 using System;
 using System.Collections.Generic;
+using System.Xml;
 
  /// <summary>
  /// Holds per-language software lists; readers fall back to swBasicData[0], so the list must never
@@ -23,6 +24,49 @@ using System.Collections.Generic;
     protected override void OnAwake()
     {
         base.OnAwake();
+
+        // One file per language under Resources/LauncherData.
+        foreach (var asset in Resources.LoadAll<TextAsset>("LauncherData"))
+        {
+            var xml = new XmlDocument();
+            xml.LoadXml(asset.text);
+
+            var root = xml[xmlAllSoftware];
+            var basic = new SwBasicData { language = root.Attributes[xmlValue].Value };
+
+            foreach (XmlNode sw in root.SelectNodes(xmlSW))
+            {
+                var detail = new SwDetailData
+                {
+                    swName = sw.Attributes[xmlName].Value,
+                    swDesc = sw.Attributes[xmlDesc].Value,
+                    swLink = sw.Attributes[xmlLink].Value
+                };
+
+                foreach (XmlNode run in sw.SelectNodes(xmlRun))
+                {
+                    detail.supportPlatform.Add(new PlatformSupportedData
+                    {
+                        name = run.Attributes[xmlName].Value,
+                        run = run.Attributes[xmlValue].Value,
+                        reg = run.Attributes[xmlReg].Value
+                    });
+                }
+
+                foreach (XmlNode link in sw.SelectNodes(xmlLink))
+                {
+                    detail.supportProduct.Add(new ProductSupportedData
+                    {
+                        name = link.Attributes[xmlName].Value,
+                        link = link.Attributes[xmlValue].Value
+                    });
+                }
+
+                basic.swDetailData.Add(detail);
+            }
+
+            swBasicData.Add(basic);
+        }
     }
 }
 

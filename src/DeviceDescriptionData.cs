@@ -1,8 +1,9 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 [Serializable]
-public class SwDescriptionData
+public class DeviceDescriptionData
 {
     #region Required keywords in xml.
 
@@ -26,7 +27,12 @@ public class SwDescriptionData
 
     public DeviceType type;
 
-    public SwDescriptionData()
+    public List<ControlItemCategory> controlItemDescriptionList = new List<ControlItemCategory>();
+    public ReleaseNotes releaseNotes;
+    public Restoration restoration;
+    public Calibration calibration;
+
+    public DeviceDescriptionData()
     {
     }
 
@@ -59,13 +65,43 @@ public class SwDescriptionData
         }
     }
 
+    public ControlItem GetUARTBaudrateItem()
+    {
+        return FindItem(TableKeyBaudRateUART);
+    }
+
+    public ControlItem GetDXLBaudrateItem()
+    {
+        return FindItem(TableKeyBaudRateBus);
+    }
+
+    public ControlItem GetDxlChannelItem()
+    {
+        return FindItem(TableKeyDynamixelChannel);
+    }
+
+    /// <summary>
+    /// The first item of any category with this name, or null.
+    /// </summary>
+    private ControlItem FindItem(string itemName)
+    {
+        foreach (var category in controlItemDescriptionList)
+        {
+            var item = category.items.Find(i => i.Name == itemName);
+            if (item != null)
+                return item;
+        }
+
+        return null;
+    }
+
     public override string ToString()
     {
         return string.Format("{0}({1})", name, modelNumber);
     }
 
     [Serializable]
-    public abstract class SwItem
+    public abstract class ControlItem
     {
         public abstract string Name { get; }
         public abstract int Address { get; }
@@ -109,7 +145,7 @@ public class SwDescriptionData
     }
 
     [Serializable]
-    public class SwItemCommon : SwItem
+    public class ControlItemCommon : ControlItem
     {
         [SerializeField] private int address;
         [SerializeField] private string name;
@@ -130,7 +166,7 @@ public class SwDescriptionData
         [SerializeField] private string signStr;
         [SerializeField] private string signConditionStr;
 
-        public SwItemCommon(int address, string name, RwType rw, MemoryType memory, string minValue,
+        public ControlItemCommon(int address, string name, RwType rw, MemoryType memory, string minValue,
             string maxValue, int initValue, int length, BroadCastType broadcastable, UiType uiType, string label,
             string direction, string sign, string signCondition)
         {
@@ -219,6 +255,83 @@ public class SwDescriptionData
         public override string SignConditionStr
         {
             get { return signConditionStr; }
+        }
+    }
+
+    /// <summary>
+    /// Items shown together under one name; its address is its first item's.
+    /// </summary>
+    [Serializable]
+    public class ControlItemCategory
+    {
+        public string Name { get; private set; }
+        public List<ControlItem> items;
+
+        public ControlItemCategory(string name, ControlItem[] items)
+        {
+            Name = name;
+            this.items = new List<ControlItem>(items);
+        }
+
+        public int Address
+        {
+            get { return items[0].Address; }
+        }
+    }
+
+    [Serializable]
+    public class Caution
+    {
+        public string title;
+        public string notice;
+        public List<string> contents = new List<string>();
+    }
+
+    [Serializable]
+    public class ReleaseNotes
+    {
+        public string name;
+        public int minimumVersion;
+        public List<Release> releaseList = new List<Release>();
+
+        public ReleaseNotes(string name, int minimumVersion)
+        {
+            this.name = name;
+            this.minimumVersion = minimumVersion;
+        }
+
+        [Serializable]
+        public class Release
+        {
+            public string date;
+            public int version;
+            public string fileName;
+            public string note;
+        }
+    }
+
+    [Serializable]
+    public class Restoration
+    {
+        public string name;
+        public Caution caution = new Caution();
+
+        public Restoration(string name)
+        {
+            this.name = name;
+        }
+    }
+
+    [Serializable]
+    public class Calibration
+    {
+        public string name;
+        public string fileName;
+        public Caution caution = new Caution();
+
+        public Calibration(string name)
+        {
+            this.name = name;
         }
     }
 }

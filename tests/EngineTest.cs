@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Each test starts from a clean engine, with its own user folder (preferences, program folders,
+/// desktop) and the console captured.
+/// </summary>
+public abstract class EngineTest : IDisposable
+{
+    protected readonly string home = Path.Combine(Path.GetTempPath(), "launcher-test-" + Guid.NewGuid().ToString("N"));
+    readonly StringWriter log = new StringWriter();
+    readonly TextWriter console = Console.Out;
+
+    protected EngineTest()
+    {
+        Directory.CreateDirectory(home);
+        Environment.SetEnvironmentVariable("HOME", home);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+        Engine.Reset();
+        Console.SetOut(log);
+    }
+
+    protected string Log { get { return log.ToString(); } }
+
+    protected static void Frames(int count)
+    {
+        for (int i = 0; i < count; i++)
+            Engine.Step();
+    }
+
+    public virtual void Dispose()
+    {
+        Console.SetOut(console);
+        Engine.Reset();
+        Directory.Delete(home, true);
+    }
+}
