@@ -26,6 +26,19 @@ public abstract class EngineTest : IDisposable
 
     protected string Log { get { return log.ToString(); } }
 
+    /// <summary>Builds the launcher through the start class and runs its first frame.</summary>
+    protected static LauncherMain StartLauncher()
+    {
+        var main = LauncherStart.Build();
+        Frames(1);
+        return main;
+    }
+
+    protected static R301.Standard.Window Tab(LauncherMain main, int index)
+    {
+        return main.homeWindow.tabGroup.buttons[index].window;
+    }
+
     protected static void Frames(int count)
     {
         for (int i = 0; i < count; i++)
