@@ -134,8 +134,7 @@ public class SWInstalledWindow : ListWindow
             sw.StartInfo.WindowStyle = System.Diagnostics.ProcessWindowStyle.Normal;
             sw.StartInfo.CreateNoWindow = true;
             sw.StartInfo.UseShellExecute = true;
-            // The path is quoted so that spaces in it survive shell execution.
-            sw.StartInfo.FileName = "\"" + filename + "\"";
+            sw.StartInfo.FileName = filename;
             sw.Start();
             Debug.Log("# " + sw.StartInfo.FileName);
         }
@@ -156,11 +155,11 @@ public class SWInstalledWindow : ListWindow
             // setup.exe takes precedence over wyUpdate.exe when both are in the folder.
             if (System.IO.File.Exists(path + "\\setup.exe"))
             {
-                wyUpdate.StartInfo.FileName = "\"" + path + "\\setup.exe\"";
+                wyUpdate.StartInfo.FileName = path + "\\setup.exe";
             }
             else
             {
-                wyUpdate.StartInfo.FileName = "\"" + path + "\\wyUpdate.exe\"";
+                wyUpdate.StartInfo.FileName = path + "\\wyUpdate.exe";
             }
             // Exit events are turned on, but no handler is attached in this method.
             wyUpdate.EnableRaisingEvents = true;

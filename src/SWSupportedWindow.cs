@@ -246,8 +246,7 @@ public class SWSupportedWindow : ListWindow
 	}
 
 	/// <summary>
-	/// The file name is wrapped in quotes so that paths containing spaces are passed as a single
-	/// name to the shell. Start failures are logged, not thrown.
+	/// Start failures are logged, not thrown.
 	/// </summary>
 	public void RunSW(string filename)
 	{
@@ -257,7 +256,7 @@ public class SWSupportedWindow : ListWindow
             process.StartInfo.WindowStyle = ProcessWindowStyle.Normal;
             process.StartInfo.CreateNoWindow = true;				
             process.StartInfo.UseShellExecute = true;
-            process.StartInfo.FileName = "\"" + filename + "\"";
+            process.StartInfo.FileName = filename;
             process.Start ();
             Debug.Log("# " + process.StartInfo.FileName);
 		}
@@ -280,9 +279,9 @@ public class SWSupportedWindow : ListWindow
 			process.StartInfo.CreateNoWindow = true;				
 			process.StartInfo.UseShellExecute = true;
 			if (File.Exists (path + "\\setup.exe")) {
-				process.StartInfo.FileName = "\"" + path + "\\setup.exe\"";
+				process.StartInfo.FileName = path + "\\setup.exe";
 			} else {
-				process.StartInfo.FileName = "\"" + path + "\\wyUpdate.exe\"";
+				process.StartInfo.FileName = path + "\\wyUpdate.exe";
 			}
 			process.EnableRaisingEvents = true;
 			process.Start ();

@@ -20,6 +20,7 @@ public abstract class EngineTest : IDisposable
         Directory.CreateDirectory(home);
         Environment.SetEnvironmentVariable("HOME", home);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
+        Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(home, "Desktop"));
         Engine.Reset();
         Console.SetOut(log);
     }
