@@ -93,7 +93,7 @@ public class LauncherMain : GUIMainBase
 
             // The shortcut takes the file name with ".exe" removed; Replace also strips ".exe"
             // wherever it appears inside the name.
-            string[] nameSplit = _fileFullPath.Split('\\');
+            string[] nameSplit = _fileFullPath.Split('\\', '/');
             string shortcutName = nameSplit[nameSplit.Length - 1].Replace(".exe", string.Empty);
             System.Shortcut.Shortcut.Create(shortcutName, _fileFullPath);
 

@@ -45,9 +45,9 @@ public class SWInstalledWindow : ListWindow
             // Index 1 holds the program name, which is also its PlayerPrefs key and its folder
             // name.
             string name = (string) data.attributes[1];
-            // Per-program folder under ProgramData; forward slashes become backslashes so the
-            // later "\\" checks match.
-            string winPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "/NORSALIO/R+Launcher2/" + name;
+            // Per-program folder under the user's application data, where the supported tab
+            // installs; forward slashes become backslashes so the later "\\" checks match.
+            string winPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/NORSALIO/R+Launcher2/" + name;
             winPath = winPath.Replace("/", "\\");
             // The bundled setup file wins over the updater: when it is present only setup.exe is
             // written.
@@ -227,7 +227,7 @@ public class SWInstalledWindow : ListWindow
 
             string name = Data[j].swName;
 
-            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.CommonApplicationData) + "/NORSALIO/R+Launcher2/" + name;
+            string path = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData) + "/NORSALIO/R+Launcher2/" + name;
             path = path.Replace("/", "\\");
             
             switch (Application.platform)
