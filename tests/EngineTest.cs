@@ -1,4 +1,6 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -38,6 +40,23 @@ public abstract class EngineTest : IDisposable
     protected static R301.Standard.Window Tab(LauncherMain main, int index)
     {
         return main.homeWindow.tabGroup.buttons[index].window;
+    }
+
+    static void XDoTool(string args)
+    {
+        using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
+            p.WaitForExit();
+    }
+
+    /// <summary>Answers the file dialog as a user would.</summary>
+    protected static void Choose(LauncherMain main, params string[] commands)
+    {
+        XDoTool("search --sync --name \"Choose the program's exe file\" windowfocus --sync");
+        Thread.Sleep(1000);
+        foreach (var command in commands)
+            XDoTool(command);
+        for (var end = DateTime.Now.AddSeconds(10); main.dimWindow.IsOpened && DateTime.Now < end; )
+            Engine.Step();
     }
 
     protected static void Frames(int count)

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using Microsoft.Win32;
@@ -76,23 +75,6 @@ public class InstalledProgramsTests : EngineTest
         Assert.StartsWith("Servo Wizard was installed by its own setup", main.messageWindow.textViewer.Text);
     }
 
-    static void XDoTool(string args)
-    {
-        using (var p = Process.Start(new ProcessStartInfo("xdotool", args) { UseShellExecute = false }))
-            p.WaitForExit();
-    }
-
-    /// <summary>Answers the file dialog as a user would.</summary>
-    void Choose(params string[] commands)
-    {
-        XDoTool("search --sync --name \"Choose the program's exe file\" windowfocus --sync");
-        System.Threading.Thread.Sleep(1000);
-        foreach (var command in commands)
-            XDoTool(command);
-        for (var end = DateTime.Now.AddSeconds(10); main.dimWindow.IsOpened && DateTime.Now < end; )
-            Engine.Step();
-    }
-
     [Fact]
     public void RunChoosesTheExeAndDeleteForgetsTheProgram()
     {
@@ -103,12 +85,12 @@ public class InstalledProgramsTests : EngineTest
 
         Button("Task Studio", 2).OnClick();
         Assert.True(main.dimWindow.IsOpened);
-        Choose("key Escape");
+        Choose(main, "key Escape");
         Assert.False(main.dimWindow.IsOpened);
         Assert.Equal("\"" + task + "\"", PlayerPrefs.GetString("Task Studio"));
 
         main.OpenWinform("Motion Maker");
-        Choose("type --delay 30 \"" + chosen + "\"", "key Return");
+        Choose(main, "type --delay 30 \"" + chosen + "\"", "key Return");
         Assert.False(main.dimWindow.IsOpened);
         Assert.Equal(chosen, PlayerPrefs.GetString("Motion Maker"));
         Assert.Contains("Exec=" + chosen, File.ReadAllText(Path.Combine(home, "Desktop/Motion.desktop")));

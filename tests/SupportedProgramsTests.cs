@@ -109,6 +109,8 @@ public class SupportedProgramsTests : EngineTest
         Assert.StartsWith("Where is Motion Maker installed?", main.confirmWindow.textViewer.Text);
         main.confirmWindow.ClickOK();
         Assert.True(main.dimWindow.IsOpened);
+        Choose(main, "key Escape");
+        Assert.False(main.dimWindow.IsOpened);
 
         Row(list, "Mobile Pad").OnDoubleClick();
         Assert.True(main.messageWindow.IsOpened);
