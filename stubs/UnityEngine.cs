@@ -25,7 +25,6 @@ namespace UnityEngine
         }
 
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public static implicit operator bool(Object o) { return o != null; }
         public override bool Equals(object o) { return ReferenceEquals(this, o); }
         public override int GetHashCode() { return base.GetHashCode(); }
     }
@@ -280,7 +279,7 @@ namespace UnityEngine
 
     public enum RuntimePlatform
     {
-        OSXEditor, OSXPlayer, WindowsPlayer, OSXWebPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android
+        WindowsPlayer, WindowsWebPlayer, WindowsEditor, IPhonePlayer, Android
     }
 
     public static class Application
@@ -291,7 +290,7 @@ namespace UnityEngine
         /// <summary>The program's data folder: Data beside the program.</summary>
         public static string dataPath
         {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"); }
+            get { return Path.Combine(Path.GetDirectoryName(new Uri(typeof(Application).Assembly.CodeBase).LocalPath), "Data"); }
         }
 
         public static void OpenURL(string url)
@@ -324,7 +323,6 @@ namespace UnityEngine
         public static Vector3 up { get { return new Vector3(0, 1, 0); } }
         public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
         public static Vector3 operator *(Vector3 a, float d) { return new Vector3(a.x * d, a.y * d, a.z * d); }
-        public override string ToString() { return string.Format("({0}, {1}, {2})", x, y, z); }
     }
 
     public struct Color
