@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Threading;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -57,6 +58,17 @@ public abstract class EngineTest : IDisposable
             XDoTool(command);
         for (var end = DateTime.Now.AddSeconds(10); main.dimWindow.IsOpened && DateTime.Now < end; )
             Engine.Step();
+    }
+
+    /// <summary>The program names that a list's rows show.</summary>
+    protected static string[] Names(UIList3 list)
+    {
+        return list.items.Select(r => ((UILabel) ((UIListItem3) r).GetRowWidget(1)).text).ToArray();
+    }
+
+    protected static UIListItem3 Row(UIList3 list, string name)
+    {
+        return list.items.Cast<UIListItem3>().Single(r => ((UILabel) r.GetRowWidget(1)).text == name);
     }
 
     protected static void Frames(int count)

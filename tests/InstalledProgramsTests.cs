@@ -25,15 +25,9 @@ public class InstalledProgramsTests : EngineTest
         window = (SWInstalledWindow) Tab(main, 1);
     }
 
-    string[] Names()
-    {
-        return window.swList.items.Select(r => ((UILabel) ((UIListItem3) r).GetRowWidget(1)).text).ToArray();
-    }
-
     UIScrollableButton Button(string program, int widget)
     {
-        var row = window.swList.items.Cast<UIListItem3>().Single(r => ((UILabel) r.GetRowWidget(1)).text == program);
-        var button = (UIScrollableButton) row.GetRowWidget(widget);
+        var button = (UIScrollableButton) Row(window.swList, program).GetRowWidget(widget);
         button.OnPress(true);
         return button;
     }
@@ -46,12 +40,12 @@ public class InstalledProgramsTests : EngineTest
         PlayerPrefs.SetString("Motion Maker", Path.Combine(home, "gone.exe"));
         Open();
 
-        Assert.Equal(new[] { "Task Studio", "Servo Wizard" }, Names());
+        Assert.Equal(new[] { "Task Studio", "Servo Wizard" }, Names(window.swList));
         var popup = main.homeWindow.swSupportedWindow.productButton.GetComponent<UIPopupList>();
         popup.selection = "Servo X";
-        Assert.Equal(new[] { "Servo Wizard" }, Names());
+        Assert.Equal(new[] { "Servo Wizard" }, Names(window.swList));
         popup.selection = "ALL";
-        Assert.Equal(2, Names().Length);
+        Assert.Equal(2, Names(window.swList).Length);
     }
 
     [Fact]
@@ -100,7 +94,7 @@ public class InstalledProgramsTests : EngineTest
         Button("Task Studio", 3).OnClick();
         Assert.Equal("Delete Task Studio from the launcher?", main.confirmWindow.textViewer.Text);
         main.confirmWindow.ClickOK();
-        Assert.Empty(Names());
+        Assert.Empty(Names(window.swList));
         Assert.Equal("", PlayerPrefs.GetString("Task Studio"));
         Assert.False(Directory.Exists(folder));
     }

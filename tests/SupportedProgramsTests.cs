@@ -6,11 +6,6 @@ using Xunit;
 
 public class SupportedProgramsTests : EngineTest
 {
-    static UIListItem3 Row(UIList3 list, string name)
-    {
-        return list.items.Cast<UIListItem3>().Single(r => ((UILabel) r.GetRowWidget(1)).text == name);
-    }
-
     static bool Shown(UIListItem3 row, int widget)
     {
         return row.GetRowWidget(widget).gameObject.activeSelf;
@@ -24,14 +19,13 @@ public class SupportedProgramsTests : EngineTest
         var window = main.homeWindow.swSupportedWindow;
         var list = window.swList;
 
-        Assert.Equal(new[] { "e-Manual", "Task Studio", "Motion Maker", "Servo Wizard", "Mobile Pad" },
-            list.items.Select(r => ((UILabel) ((UIListItem3) r).GetRowWidget(1)).text));
+        Assert.Equal(new[] { "e-Manual", "Task Studio", "Motion Maker", "Servo Wizard", "Mobile Pad" }, Names(list));
         var pad = Row(list, "Mobile Pad");
         Assert.Equal(new[] { false, false, true, true, false }, Enumerable.Range(2, 5).Select(i => Shown(pad, i)));
         Assert.Equal("Drives robots from a phone", pad.GetData().attributes[9]);
 
         window.productButton.GetComponent<UIPopupList>().selection = "Servo Y\r";
-        Assert.Equal(new[] { "Motion Maker", "Servo Wizard" }, list.items.Select(r => ((UILabel) ((UIListItem3) r).GetRowWidget(1)).text));
+        Assert.Equal(new[] { "Motion Maker", "Servo Wizard" }, Names(list));
 
         window.Close();
         window.Open();
