@@ -225,7 +225,19 @@ namespace UnityEngine
                     return;
                 waits.Remove(wait);
             }
-            if (!top.MoveNext())
+            bool more;
+            try
+            {
+                more = top.MoveNext();
+            }
+            catch (Exception e)
+            {
+                // As in the engine: a coroutine that throws is logged and stops; the rest go on.
+                Debug.LogError(e);
+                coroutines.Remove(co);
+                return;
+            }
+            if (!more)
             {
                 co.Pop();
                 if (co.Count == 0)
@@ -249,7 +261,17 @@ namespace UnityEngine
                 var m = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
                 if (m == null)
                     continue;
-                var result = m.Invoke(c, null);
+                object result;
+                try
+                {
+                    result = m.Invoke(c, null);
+                }
+                catch (TargetInvocationException e)
+                {
+                    // As in the engine: the script's exception is logged and the frame goes on.
+                    Debug.LogError(e.InnerException);
+                    return;
+                }
                 if (result is IEnumerator)
                     StartCoroutine((IEnumerator) result);
                 return;

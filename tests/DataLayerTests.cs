@@ -78,6 +78,22 @@ public class DataLayerTests : EngineTest
     }
 
     [Fact]
+    public void ABrokenDeviceFileIsLoggedAndTheLauncherStillStarts()
+    {
+        Directory.CreateDirectory(externalXml);
+        File.WriteAllText(Path.Combine(externalXml, "1.xml"), "<Device Name=");
+        PlayerPrefs.SetInt("MenuTab", 1);
+
+        var main = StartLauncher();
+
+        Assert.Contains("1.xml:System.Xml.XmlException", Log);
+        Assert.Contains("Error: System.NullReferenceException", Log);
+        Assert.Contains("ManagerDataBase.LoadExternalData", Log);
+        Assert.True(main.homeWindow.IsOpened);
+        Assert.True(Tab(main, 1).IsOpened);
+    }
+
+    [Fact]
     public void ProductsAndKitsAreFoundListedAndDescribed()
     {
         var db = ManagerDataBase.Instance;

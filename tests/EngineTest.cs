@@ -16,7 +16,7 @@ public abstract class EngineTest : IDisposable
 {
     protected readonly string home = Path.Combine(Path.GetTempPath(), "launcher-test-" + Guid.NewGuid().ToString("N"));
     readonly StringWriter log = new StringWriter();
-    readonly TextWriter console = Console.Out;
+    readonly TextWriter console = Console.Out, errors = Console.Error;
 
     protected EngineTest()
     {
@@ -26,6 +26,7 @@ public abstract class EngineTest : IDisposable
         Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(home, "Desktop"));
         Engine.Reset();
         Console.SetOut(log);
+        Console.SetError(log);
     }
 
     protected string Log { get { return log.ToString(); } }
@@ -80,6 +81,7 @@ public abstract class EngineTest : IDisposable
     public virtual void Dispose()
     {
         Console.SetOut(console);
+        Console.SetError(errors);
         Engine.Reset();
         Directory.Delete(home, true);
     }
