@@ -20,7 +20,7 @@ public abstract class EngineTest : IDisposable
 
     protected EngineTest()
     {
-        Directory.CreateDirectory(home);
+        Directory.CreateDirectory(Path.Combine(home, "Desktop"));
         Environment.SetEnvironmentVariable("HOME", home);
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(home, ".config"));
         Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(home, "Desktop"));
