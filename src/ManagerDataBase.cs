@@ -88,8 +88,8 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 		
 	/// <summary>
 	/// Reads every file in the folder as XML, one device per file; a file whose name matches an
-	/// earlier device replaces it. Missing required attributes or nodes throw and stop the whole
-	/// load.
+	/// earlier device replaces it. A file that is not XML is logged and skipped. Missing required
+	/// attributes or nodes throw and stop the whole load.
 	/// </summary>
 	protected void LoadExternalData()
 	{
@@ -118,8 +118,7 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 		{
 			var xml = new XmlDocument();
 			
-			// A parse failure is only logged; the code below then reads an empty document and
-			// fails on the missing Device node.
+			// A parse failure is logged and the file skipped, so the other devices still load.
 			try
 			{
 				xml.LoadXml(strs[i]);
@@ -127,6 +126,7 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 			catch (System.Exception e)
 			{
 				Debug.LogError(files[i] + ":" + e);
+				continue;
 			}
 			
 			var device = new DeviceDescriptionData();
@@ -135,7 +135,7 @@ public class ManagerDataBase : DataBase<ManagerDataBase>
 			device.name = devNode.Attributes[xmlName].Value;
 			
 			device.modelNumber = int.Parse(devNode.Attributes[xmlModelNumber].Value);
-			device.angleRange = float.Parse(devNode.Attributes[xmlAngleRange].Value);
+			device.angleRange = float.Parse(devNode.Attributes[xmlAngleRange].Value, System.Globalization.CultureInfo.InvariantCulture);
 
 			// Unrecognised type strings map to Unknown rather than failing.
 			switch (devNode.Attributes[xmlType].Value)

@@ -137,6 +137,7 @@ public class SWInstalledWindow : ListWindow
             sw.StartInfo.FileName = filename;
             sw.Start();
             Debug.Log("# " + sw.StartInfo.FileName);
+            sw.Dispose();
         }
         catch (System.Exception e)
         {
@@ -164,6 +165,7 @@ public class SWInstalledWindow : ListWindow
             // Exit events are turned on, but no handler is attached in this method.
             wyUpdate.EnableRaisingEvents = true;
             wyUpdate.Start();
+            wyUpdate.Dispose();
         }
         catch (System.Exception e)
         {
@@ -269,6 +271,7 @@ public class SWInstalledWindow : ListWindow
                 if (myKey != null)
                 {
                     isInstalled = true;
+                    myKey.Close();
                 }
             }
 

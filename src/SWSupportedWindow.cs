@@ -102,7 +102,9 @@ public class SWSupportedWindow : ListWindow
                         {
                             isExist = true;
                             object regkeyvalue = regkey.GetValue ("DisplayIcon");
-                            PlayerPrefs.SetString (swName, regkeyvalue.ToString());
+                            if (regkeyvalue != null)
+                                PlayerPrefs.SetString (swName, regkeyvalue.ToString());
+                            regkey.Close ();
                         }
                     }
 
@@ -259,6 +261,7 @@ public class SWSupportedWindow : ListWindow
             process.StartInfo.FileName = filename;
             process.Start ();
             Debug.Log("# " + process.StartInfo.FileName);
+            process.Dispose ();
 		}
 		catch ( Exception e )
 		{
@@ -288,6 +291,7 @@ public class SWSupportedWindow : ListWindow
 			process.WaitForExit ();
 
 			int exitCode = process.ExitCode;
+			process.Dispose ();
 			Debug.Log("ExitCode : " + exitCode);
 
 			// After setup.exe, the launch path comes from the registry DisplayIcon value. After
@@ -300,7 +304,9 @@ public class SWSupportedWindow : ListWindow
 						RegistryKey regkey = Registry.LocalMachine.OpenSubKey (reg);
 						if (regkey != null) {
 							object regkeyvalue = regkey.GetValue ("DisplayIcon");
-							PlayerPrefs.SetString (data.attributes [1] as string, regkeyvalue.ToString ());
+							if (regkeyvalue != null)
+								PlayerPrefs.SetString (data.attributes [1] as string, regkeyvalue.ToString ());
+							regkey.Close ();
 						}
 					}
 				} else {

@@ -36,7 +36,7 @@ public class DataLayerTests : EngineTest
     {
         Directory.CreateDirectory(externalXml);
         File.WriteAllText(Path.Combine(externalXml, "1.xml"), Device("Servo", 30, "Dynamixel2",
-            Item(7, "ID") + Item(8, "Baud Rate (Bus)") + Item(64, "Torque Enable") + Item(10, "Goal {0}", "Length=\"2\" Continue=\"1,3\"")));
+            Item(7, "ID") + Item(8, "Baud Rate (Bus)") + Item(64, "Torque Enable") + Item(10, "Goal {0}", "Length=\"2\" Continue=\"1,3\"")).Replace("300", "251.5"));
         File.WriteAllText(Path.Combine(externalXml, "2.xml"), Device("Board", 400, "Controller1",
             Item(3, "ID") + "<Category Name=\"Comm\">" + Item(4, "Baud Rate (UART)") + Item(5, "Dynamixel Channel") + "</Category>" + Item(0, "Moving Status"),
             "<Calibration><Firmware FileName=\"cal.bin\"/><Caution Title=\"Calibrate\"><Sub Content=\"level\"/></Caution></Calibration>"));
@@ -44,10 +44,15 @@ public class DataLayerTests : EngineTest
         // A later file with a name already read replaces the earlier device.
         File.WriteAllText(Path.Combine(externalXml, "4.xml"), Device("Alpha", 2, "Controller1", Item(9, "ID")));
 
+        // The files read the same where a comma is the decimal separator.
+        var culture = Thread.CurrentThread.CurrentCulture;
+        Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
         var db = new GameObject().AddComponent<ManagerDataBase>();
+        Thread.CurrentThread.CurrentCulture = culture;
 
         Assert.Equal(new[] { "Alpha", "Board", "Servo" }, db.deviceDescriptionListV2.Select(d => d.name));
         var servo = db.FindDescription(30);
+        Assert.Equal(251.5f, servo.angleRange);
         Assert.Equal(new[] { "ID", "Baud Rate (Bus)", "Torque Enable", "Goal 1", "Goal 2", "Goal 3" }, servo.controlItemDescriptionList.Select(c => c.Name));
         Assert.Equal(new[] { 10, 12, 14 }, servo.controlItemDescriptionList.Skip(3).Select(c => c.Address));
         Assert.Equal(new[] { 7, 8, -1, 64, -1 }, new[] { servo.idAddress, servo.baudrateAddress, servo.dynamixelChannelAddress, servo.ramLockAddress, servo.movingStatusAddress });
@@ -82,13 +87,14 @@ public class DataLayerTests : EngineTest
     {
         Directory.CreateDirectory(externalXml);
         File.WriteAllText(Path.Combine(externalXml, "1.xml"), "<Device Name=");
+        File.WriteAllText(Path.Combine(externalXml, "2.xml"), Device("Servo", 30, "Dynamixel2", Item(7, "ID")));
         PlayerPrefs.SetInt("MenuTab", 1);
 
         var main = StartLauncher();
 
         Assert.Contains("1.xml:System.Xml.XmlException", Log);
-        Assert.Contains("Error: System.NullReferenceException", Log);
-        Assert.Contains("ManagerDataBase.LoadExternalData", Log);
+        Assert.DoesNotContain("NullReferenceException", Log);
+        Assert.NotNull(ManagerDataBase.Instance.FindDescription(30));
         Assert.True(main.homeWindow.IsOpened);
         Assert.True(Tab(main, 1).IsOpened);
     }

@@ -75,6 +75,19 @@ public class SupportedProgramsTests : EngineTest
         Assert.Equal(new[] { "Motion Maker", "Servo Wizard" }, dark);
         Assert.Equal(0.5f, ((UILabel) Row(list, "Task Studio").GetRowWidget(1)).color.r);
         Assert.Equal("C:\\Servo Wizard\\ServoWizard.exe", PlayerPrefs.GetString("Servo Wizard"));
+
+        // A key without DisplayIcon still marks the program installed and keeps the stored path.
+        Registry.LocalMachine.CreateSubKey("SOFTWARE\\Vendor\\Servo Wizard").Close();
+        try
+        {
+            Row(list, "e-Manual").OnPress(true);
+        }
+        finally
+        {
+            Registry.LocalMachine.DeleteSubKeyTree("SOFTWARE\\Vendor\\Servo Wizard");
+        }
+        Assert.Equal(0, ((UILabel) Row(list, "Servo Wizard").GetRowWidget(1)).color.r);
+        Assert.Equal("C:\\Servo Wizard\\ServoWizard.exe", PlayerPrefs.GetString("Servo Wizard"));
     }
 
     [Fact]
