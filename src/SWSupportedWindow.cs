@@ -12,7 +12,7 @@ using Debug = UnityEngine.Debug;
 
 /******************************************************************************/
 /*! @ingroup UI
- 7 @file SWSupportedWindow.cs
+	@file SWSupportedWindow.cs
 	@brief software window class
 	@date 2014.08.25
 *******************************************************************************/
@@ -33,7 +33,7 @@ public class SWSupportedWindow : ListWindow
     public Action<string> onChangeProduct;
 	
 	//==========================================================================
-	// full-porterty
+	// full-property
 	public List<SwDetailData> Data
 	{
 		get
