@@ -46,8 +46,7 @@ public class InitFilesDatabase : SingletonBase<InitFilesDatabase>
         
         for (int i = 0; i < inits.Length; i++)
         {
-            TextAsset example = inits[i];
-            exampleList.Add(new ExampleData(example));
+            exampleList.Add(new ExampleData(inits[i]));
             
         }
     }

@@ -129,7 +129,7 @@ public class ProductSupportedWindow : ListWindow
                 data3.attributes[1] = texture;
                 data3.attributes[2] = Data[j].supportProduct[n].link;
 
-                UIListItem3 newItem = swList.AddItem();
+                swList.AddItem();
                 // Binds by n, the index within this program's products; that lines up with the
                 // rows only because one program is listed.
                 swList.Bind(n, data3);

@@ -84,13 +84,8 @@ public class SWSupportedWindow : ListWindow
                 {
 					//for windows
                     string swName = _swName.text;
-                    string path =
-                        Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData)
-                        + "/NORSALIO/R+Launcher2/" + swName;
-                    path = path.Replace("/", "\\");
 
                     DataListItem data = _item.GetData ();
-                    string runfile = data.attributes [11] as string;
                     string reg = data.attributes [15] as string;
                     // A non-empty registry path that exists under HKLM marks the program
                     // installed, and its DisplayIcon value is cached in PlayerPrefs under the
@@ -417,8 +412,7 @@ public class SWSupportedWindow : ListWindow
             };
             _runButton.onClick = () =>
             {
-                DataListItem pickedData = null;
-                pickedData = this.swList.PickedFirst.GetData();
+                DataListItem pickedData = this.swList.PickedFirst.GetData();
                 string key = pickedData.attributes[10] as string;
 
                 // A missing or empty link shows a notice instead of opening a URL.
