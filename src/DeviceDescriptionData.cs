@@ -156,7 +156,7 @@ public class DeviceDescriptionData
         [SerializeField] private string maxStr;
         [SerializeField] private int init;
         /// <summary>
-        /// Never set by the constructor nor read by any shown member; it keeps its default of 1.
+        /// Never set by the constructor nor read by any member; it keeps its default of 1.
         /// </summary>
         [SerializeField] private int value = 1;
         [SerializeField] private BroadCastType broadcastable;
